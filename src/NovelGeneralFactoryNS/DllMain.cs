@@ -1,0 +1,17 @@
+using NovelGeneralCreatorNS;
+using NovelQCDetIntrinsicEnergyResolutionActivityNS;
+
+namespace NovelGeneralFactoryNS
+{
+    /// <summary>
+    /// Returns a new creator on each call; that creator builds this activity from its class name.
+    /// </summary>
+    public class DllMain
+    {
+        public INovelGeneralCreator CreateGFCreator()
+        {
+            NovelGFCreator nGFCreator = new NovelGFCreator();
+            return nGFCreator;
+        }
+    }
+}

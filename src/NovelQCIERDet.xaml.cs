@@ -1,15 +1,14 @@
 using System;
 using System.CodeDom;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Documents;
 using NovelMedical.Curves.Plotter.Base;
 using System.Windows;
 using System.Windows.Controls;
-using NovelMedical.Curves.Plotter.Base.Interface;
 using NovelMedical.Curves.Common;
 using System.Windows.Media;
 using DicomFileAPI;
-using NovelMedical.Curves.Plotter.CurveLayer;
 using NovelProtocolInterface;
 
 namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
@@ -84,16 +83,21 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
         }
 
         /// <summary>
-        /// Every text change restarts the calculation step.
+        /// Every text change stores the typed energy (0 when it is no number) and restarts the
+        /// calculation step.
         /// </summary>
         private void A_Changed(object sender, TextChangedEventArgs e)
         {
+            float.TryParse(AKeV.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float fValue);
+            fEnergyValueOfA = fValue;
             NovelQCDetIntrinsicEnergyResolutionActivity activity = Activity as NovelQCDetIntrinsicEnergyResolutionActivity;
             if (null != activity) activity.RestartStep(1, null);
         }
 
         private void B_Changed(object sender, TextChangedEventArgs e)
         {
+            float.TryParse(BKeV.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float fValue);
+            fEnergyValueOfB = fValue;
             NovelQCDetIntrinsicEnergyResolutionActivity activity = Activity as NovelQCDetIntrinsicEnergyResolutionActivity;
             if (null != activity) activity.RestartStep(1, null);
         }
@@ -128,7 +132,8 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
         /// </summary>
         public void UpdateChart()
         {
-         
+                Isotope1Name = CurrentProcessUnit.DierResults.strIsotope1;
+                Isotope2Name = CurrentProcessUnit.DierResults.strIsotope2;
                 chartEnergySpectrum.RemoveAllCurves();
 
                 NovelCurveStruct.NovelCurveChartInfo chartInfo = new NovelCurveStruct.NovelCurveChartInfo();

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using NovelMedical.Curves.Common;
-using NovelMedical.Curves.Plotter.Base.Interface;
 using DicomFileAPI;
 
 namespace NovelQCDetIntrinsicEnergyResolutionActivityNS

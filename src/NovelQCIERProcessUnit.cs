@@ -201,6 +201,8 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                 m_dierResults.fERi_A = arrResult[3];
                 m_dierResults.fK = arrResult[4];
                 m_dierResults.fB = arrResult[5];
+                m_dierResults.fEnergyValueOfA = m_dierParam.fEnergyValueOfA;
+                m_dierResults.fEnergyValueOfB = m_dierParam.fEnergyValueOfB;
                 bResult = true;
             }
             return bResult;

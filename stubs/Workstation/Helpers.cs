@@ -51,6 +51,7 @@ namespace ShareLibraryWPF
 
 namespace Utils2020
 {
+#pragma warning disable CS8981 // the library's own lower-case name, as the plug-in calls it
     public static class utils
     {
         public static DateTime getAcquisitionDateTime(NovelInstance inst)

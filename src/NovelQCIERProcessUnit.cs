@@ -253,9 +253,9 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
 
             strParFilePath = strFilePath + strTimeStamp + ".par";
 
-            // The result of writing the .par file is ignored, so a missing template still lets
-            // Calculate run the algorithm.
-            NovelQCIERParam_InputFile.SaveIER_InputFile(strParFilePath, param);
+            // Without the .par file, for example with a missing template, there is nothing to run.
+            if (!NovelQCIERParam_InputFile.SaveIER_InputFile(strParFilePath, param))
+                return false;
 
             return true;
         }
@@ -294,7 +294,8 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
 
             strParFilePath = strFilePath + strTimeStamp + ".par";
 
-            NovelQCIERParam_InputFile.SaveIER_InputFile(strParFilePath, param);
+            if (!NovelQCIERParam_InputFile.SaveIER_InputFile(strParFilePath, param))
+                return false;
 
             return true;
         }
@@ -315,8 +316,8 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                 nNMInstanceDetNumber = 1;
             }
             int iNMInstanceDetNumberStart = 0;
-            // For detector 2 in a two-detector instance, sequence items before index 1 are
-            // skipped. The index counts every curve item, not only energy spectra.
+            // For detector 2 in a two-detector instance, the first energy spectrum is skipped;
+            // only energy spectra are counted, not the other curve items.
             if (listNMDetectorItem.Count == 2 && m_nDetNum == 2)
             {
                 iNMInstanceDetNumberStart = 1;
@@ -329,6 +330,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             List<CurveInfoItem> CurveInfoSQ = nmFile.fodicomNMNovelAcqModel.GetCurveInfoSQ();
 
             bool bIsFind = false;
+            int nSpectrumIndex = 0;
 
             //生成能谱文件
             if (!File.Exists(strFilePath) && CurveInfoSQ != null)
@@ -343,7 +345,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                         {
                             if (item.CurveLabel.Contains("EnergySpectrum") && item.CurveDimensions == 2 && item.CurveData != null)
                             {
-                                if (i < iNMInstanceDetNumberStart)
+                                if (nSpectrumIndex++ < iNMInstanceDetNumberStart)
                                     continue;
                                 param.nNumberOfChannels = item.NumberOfPoints;
 
@@ -380,8 +382,9 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                     }
                 }
 
-                // If no spectrum matched, an empty file has already been created and stays on
-                // disk.
+                // If no spectrum matched, the empty file just created is removed.
+                if (!bIsFind)
+                    File.Delete(strFilePath);
                 return bIsFind;
             }
             else

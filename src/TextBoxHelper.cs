@@ -61,10 +61,11 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
 
         private static void WaterTextBoxControl_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Only navigation, editing and digit keys pass; shifted digit keys are not excluded,
-            // so symbols such as '!' still get through.
+            // Only navigation, editing and digit keys pass; with Shift held the top-row digit and
+            // period keys type symbols such as '!' and '>', so they are stopped then.
+            bool bShift = (e.KeyboardDevice.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
             bool isNum = (e.Key == Key.Delete || e.Key == Key.Back ||
-                  (e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || //是否是数字
+                  (e.Key >= Key.D0 && e.Key <= Key.D9 && !bShift) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || //是否是数字
                   e.Key == Key.Tab || e.Key == Key.OemBackTab || e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down /*不能删除的键值*/
                   );
             isNum |= e.KeyboardDevice.Modifiers == ModifierKeys.Control && e.Key == Key.A;//Ctrl+A是全选
@@ -73,7 +74,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             if (type == NumberType.Decimal)
             {
                 string textboxValue = txtBox.Text;
-                isNum |= (e.Key == Key.OemPeriod || e.Key == Key.Decimal); // Key.OemPeriod 和Key.Decimal 都是小数点
+                isNum |= ((e.Key == Key.OemPeriod && !bShift) || e.Key == Key.Decimal); // Key.OemPeriod 和Key.Decimal 都是小数点
                 if (e.Key == Key.OemPeriod || e.Key == Key.Decimal)
                 {
                     //如果已经存在小数点，则 再按小数点就返回false

@@ -61,8 +61,8 @@ namespace Utils2020
         }
 
         /// <summary>
-        /// The energy spectrum of detector nDet: the first "EnergySpectrum" curve, past the first
-        /// curve for detector 2 of a two-detector acquisition, as SaveInputDataFile chooses it.
+        /// The energy spectrum of detector nDet: the first "EnergySpectrum" curve, the second one
+        /// for detector 2 of a two-detector acquisition, as SaveInputDataFile chooses it.
         /// </summary>
         public static bool getEnergyCurve(NovelInstance inst, int nDet, ref CurveInfoItem curve)
         {
@@ -71,9 +71,9 @@ namespace Utils2020
                 return false;
             int nStart = (inst.nMDetectorModule.listDetectorInfoSQ.Count == 2 && nDet == 2) ? 1 : 0;
             List<CurveInfoItem> curves = nmFile.fodicomNMNovelAcqModel.GetCurveInfoSQ();
-            for (int i = nStart; i < curves.Count; i++)
+            for (int i = 0; i < curves.Count; i++)
             {
-                if (curves[i].CurveLabel.Contains("EnergySpectrum") && curves[i].CurveDimensions == 2 && curves[i].CurveData != null)
+                if (curves[i].CurveLabel.Contains("EnergySpectrum") && curves[i].CurveDimensions == 2 && curves[i].CurveData != null && nStart-- == 0)
                 {
                     curve = curves[i];
                     return true;

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DicomFileAPI;
+using DicomFileAPI.NM;
 using NovelImageObjectNS;
 using NovelQCDetIntrinsicEnergyResolutionActivityNS;
 using Xunit;
@@ -56,6 +58,26 @@ namespace NovelQCIERTests
             Assert.Equal("I131", unit.DierResults.strIsotope1);
             Assert.Equal(new ulong[] { 1, 5, 2 }, Counts(unit.UpperInputCurvePointCollection));
             Assert.Null(unit.LowerInputCurvePointCollection);
+            unit.Release();
+        }
+
+        [Fact]
+        public void SaveInputDataFile_Detector2_WritesDetector2sSpectrumPastAnotherCurve()
+        {
+            NovelInstance inst = Acquisition("Tc99m", "2026-12-13 09:30:00", "1 5 2", "3 9 4");
+            ((IDicomFileNMBase)inst.DcmFileObj).fodicomNMNovelAcqModel.CurveInfoSQ.Insert(0, new CurveInfoItem { CurveLabel = "Dynamic", CurveDimensions = 1 });
+            NovelQCIERProcessUnit unit = new NovelQCIERProcessUnit();
+            unit.SetInputData(inst, null, 2);
+            string strPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "Upper.dat");
+            MethodInfo save = typeof(NovelQCIERProcessUnit).GetMethod("SaveInputDataFile", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.True((bool)save.Invoke(unit, new object[] { strPath, inst, new NovelQCIERParam() }));
+
+            byte[] data = File.ReadAllBytes(strPath);
+            ulong[] counts = new ulong[data.Length / 8];
+            Buffer.BlockCopy(data, 0, counts, 0, data.Length);
+            Assert.Equal(new ulong[] { 3, 9, 4 }, counts);
+            File.Delete(strPath);
             unit.Release();
         }
     }

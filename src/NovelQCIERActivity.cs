@@ -45,8 +45,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             {
                 case "NovelQCDetIntrinsicEnergyResolutionActivity":
 
-                    NovelGeneralActivity.NovelGeneralActivity tmpGeneralActivity = new NovelQCDetIntrinsicEnergyResolutionActivity();
-                    obj = tmpGeneralActivity;
+                    obj = new NovelQCDetIntrinsicEnergyResolutionActivity();
                     break;
             }
             return obj;
@@ -145,16 +144,16 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                         // and 2 must have data.
                         if (4 != Inputers.Count) break;
                         if (null == Inputers[0].DataSource) break;
-                        if (null == (Inputers[2]).DataSource) break;
+                        if (null == Inputers[2].DataSource) break;
                         // The list is built only once. After the first pass it holds four entries,
                         // so later step-0 runs skip the rebuild and the panel refresh.
                         if (m_listOriImageInst.Count != Inputers.Count)
                         {
                             for (int i = 0; i < Inputers.Count; i++)
                             {
-                                if (null != (Inputers[i]).DataSource)
+                                if (null != Inputers[i].DataSource)
                                 {
-                                    NovelInstance tmpInstance = ((Inputers[i]).DataSource).DataBody as NovelInstance;
+                                    NovelInstance tmpInstance = Inputers[i].DataSource.DataBody as NovelInstance;
                                     m_listOriImageInst.Add(tmpInstance);
                                 }
                                 else
@@ -195,8 +194,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                 }
             }
 
-            int m_Result = base.DataProcessingStep();
-            return m_Result;
+            return base.DataProcessingStep();
         }
 
         public override int OnCustomPanelCommand(string strCommandID, object value)
@@ -259,7 +257,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                                         byte[] tmpId = tmpBinaryReader.ReadBytes(4);
                                         byte[] tmpValue = tmpBinaryReader.ReadBytes(4);
 
-                                        tmpData.X = (double)BitConverter.ToInt32(tmpId, 0);
+                                        tmpData.X = BitConverter.ToInt32(tmpId, 0);
                                         tmpData.Y = Convert.ToDouble(BitConverter.ToInt32(tmpValue, 0));
 
                                         ii.Add(tmpData);

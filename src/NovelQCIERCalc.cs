@@ -34,7 +34,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
 
             // Half of the peak count; each edge is the point where the curve crosses this level,
             // interpolated linearly between channels.
-            double value = 1.0 * energy[nPeakPos] / 2;
+            double value = energy[nPeakPos] / 2;
 
             //左边界
             double Lvalue = 0;

@@ -59,8 +59,6 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             // The XAML binds DetectorName and CalcDetector to this control itself.
             DataContext = this;
 
-            List<string> tmpList = new List<string>(m_strIsotopes);
-
             QCValueTable.QCValueTableDisplayName = "固有能量分辨率QC结果";
             QCValueTable.LoadTableDataTemplateFile("..\\Config\\QCConfig\\IER\\IERValue.xml");
             ShareLibraryWPF.StyleChange.TextTextBlock(this);
@@ -194,8 +192,8 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             for (int j = 0; j < curve.NumberOfPoints; ++j)
             {
                 PointC oneData = new PointC();
-                oneData.X = (double)datas[j * 2];
-                oneData.Y = (double)datas[j * 2 + 1];
+                oneData.X = datas[j * 2];
+                oneData.Y = datas[j * 2 + 1];
                 pointC.Add(oneData);
             }
 

@@ -88,11 +88,9 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
  
             System.Diagnostics.Debug.WriteLine("NovelQCIERProcessUnit Begin");
 
-            string strPath = st_AlgorithType.strAlgorith;
-
             // The handle is created once per instance and must be freed through Release; Calculate
             // uses it without checking for IntPtr.Zero.
-            m_Algorithm = AlgorithWrapper.InitAlgorith(strPath, "", st_AlgorithType.strDllName);
+            m_Algorithm = AlgorithWrapper.InitAlgorith(st_AlgorithType.strAlgorith, "", st_AlgorithType.strDllName);
 
             System.Diagnostics.Debug.WriteLine("NovelQCIERProcessUnit end");
 
@@ -103,7 +101,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
         /// </summary>
         public void Release()
         {
-            bool bFlag = AlgorithWrapper.UnloadAlgorith(m_Algorithm);
+            AlgorithWrapper.UnloadAlgorith(m_Algorithm);
 
             // Clearing the handle keeps a second Release from passing an already unloaded handle.
             m_Algorithm = IntPtr.Zero;
@@ -126,12 +124,12 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             m_dierResults.nDetectorSn = m_nDetNum;
 
             string strIsotope = "";
-            float fIsotopeHalfLife = ShareLibraryWPF.DcmFun.GetIsotopHalfLifeToS(m_instUpperInput, ref strIsotope);
+            ShareLibraryWPF.DcmFun.GetIsotopHalfLifeToS(m_instUpperInput, ref strIsotope);
             m_dierResults.strIsotope1 = strIsotope;
             // With no lower input, strIsotope2 repeats the upper isotope's name because strIsotope
             // is not reset.
             if (m_instLowerInput != null)
-                fIsotopeHalfLife = ShareLibraryWPF.DcmFun.GetIsotopHalfLifeToS(m_instLowerInput, ref strIsotope);
+                ShareLibraryWPF.DcmFun.GetIsotopHalfLifeToS(m_instLowerInput, ref strIsotope);
             m_dierResults.strIsotope2 = strIsotope;
 
 
@@ -170,12 +168,9 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                     return false;
             }
 
-            int nRet = 0;
-            string strInput = strParFilePath;
-
             // The .par path is the algorithm's only input; the spectrum files it names must
             // already exist.
-            nRet = AlgorithWrapper.Calculate(m_Algorithm, strInput, "", 0);
+            int nRet = AlgorithWrapper.Calculate(m_Algorithm, strParFilePath, "", 0);
 
             if (st_AlgorithType.nFinshCode != nRet)
             {

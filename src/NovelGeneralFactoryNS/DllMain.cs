@@ -10,8 +10,7 @@ namespace NovelGeneralFactoryNS
     {
         public INovelGeneralCreator CreateGFCreator()
         {
-            NovelGFCreator nGFCreator = new NovelGFCreator();
-            return nGFCreator;
+            return new NovelGFCreator();
         }
     }
 }

@@ -247,7 +247,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                                 {
                                     byte[] tmpHead = tmpBinaryReader.ReadBytes(16);
 
-                                    List<PointC> ii = new List<PointC>();
+                                    List<PointC> tmpPoints = new List<PointC>();
 
                                     for (int i = 0; i < 2048; i++)
                                     {
@@ -260,10 +260,10 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                                         tmpData.X = BitConverter.ToInt32(tmpId, 0);
                                         tmpData.Y = Convert.ToDouble(BitConverter.ToInt32(tmpValue, 0));
 
-                                        ii.Add(tmpData);
+                                        tmpPoints.Add(tmpData);
                                     }
 
-                                    tmpResults.Add(ii);
+                                    tmpResults.Add(tmpPoints);
                                     tmpIndex++;
                                 }
 

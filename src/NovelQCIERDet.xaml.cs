@@ -147,23 +147,23 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
 
 
 
-                NovelCurveStruct.NovelCurveInfo tmpCurveInfoUper = new NovelCurveStruct.NovelCurveInfo();
-                tmpCurveInfoUper.CurveColor = Brushes.Red;
-                tmpCurveInfoUper.Name = Isotope1Name + "曲线";
+                NovelCurveStruct.NovelCurveInfo tmpCurveInfoUpper = new NovelCurveStruct.NovelCurveInfo();
+                tmpCurveInfoUpper.CurveColor = Brushes.Red;
+                tmpCurveInfoUpper.Name = Isotope1Name + "曲线";
 
 
                 CurveInfoItem upperData = CurrentProcessUnit.UpperInputCurvePointCollection;
-                if (UpdateCurves(upperData, ref tmpCurveInfoUper))
+                if (UpdateCurves(upperData, ref tmpCurveInfoUpper))
                 {
-                    NovelCurveInfos.Add(tmpCurveInfoUper);
+                    NovelCurveInfos.Add(tmpCurveInfoUpper);
                 }
 
                 NovelCurveStruct.NovelCurveInfo tmpCurveInfoLow = new NovelCurveStruct.NovelCurveInfo();
                 tmpCurveInfoLow.CurveColor = Brushes.Pink;
                 tmpCurveInfoLow.Name = (Isotope2Name + "曲线");
 
-                CurveInfoItem curveInfoItem = CurrentProcessUnit.LowerInputCurvePointCollection;
-                if (UpdateCurves(curveInfoItem, ref tmpCurveInfoLow))
+                CurveInfoItem lowerData = CurrentProcessUnit.LowerInputCurvePointCollection;
+                if (UpdateCurves(lowerData, ref tmpCurveInfoLow))
                 {
                     NovelCurveInfos.Add(tmpCurveInfoLow);
                 }

@@ -346,7 +346,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
 
   
                                 int nCurveFactor = item.CurveDimensions;//二维曲线为2，一维曲线为1
-                                UInt64[] tmpPolePos = new UInt64[param.nNumberOfChannels];
+                                UInt64[] tmpCounts = new UInt64[param.nNumberOfChannels];
 
                                 //动态曲线的二维数据
                                 UInt64[] item_data_ulong = new UInt64[param.nNumberOfChannels * nCurveFactor];
@@ -359,11 +359,11 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                                 {
                                     // Only the last dimension of each point, the counts, is kept;
                                     // for two dimensions that is element 2·i+1.
-                                    tmpPolePos[tmpIndex] = item_data_ulong[tmpIndex * nCurveFactor + (nCurveFactor-1)];
+                                    tmpCounts[tmpIndex] = item_data_ulong[tmpIndex * nCurveFactor + (nCurveFactor-1)];
                                 }
                                 //从数组到BLOB的处理 64位的数据算64位  32位的数据算32位
                                 byte[] buffer_write = new byte[param.nNumberOfChannels * 8];
-                                Buffer.BlockCopy(tmpPolePos, 0, buffer_write, 0, buffer_write.Length);
+                                Buffer.BlockCopy(tmpCounts, 0, buffer_write, 0, buffer_write.Length);
                                 // The file holds raw 64-bit counts in little-endian order with no
                                 // header, and the parameter offset is 0 to match.
                                 bw.Write(buffer_write);

@@ -41,10 +41,10 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
                 // the key filter.
                 InputMethod.SetIsInputMethodEnabled(origin, false);
                 int type = (int)e.NewValue;
-                origin.PreviewKeyDown -= WaterTextBoxControl_PreviewKeyDown;
+                origin.PreviewKeyDown -= NumberTextBox_PreviewKeyDown;
                 if (type != (int)NumberType.None)
                 {
-                    origin.PreviewKeyDown += WaterTextBoxControl_PreviewKeyDown;
+                    origin.PreviewKeyDown += NumberTextBox_PreviewKeyDown;
                 }
             }
         }
@@ -59,7 +59,7 @@ namespace NovelQCDetIntrinsicEnergyResolutionActivityNS
             dpo.SetValue(NumberTypeProperty, value);
         }
 
-        private static void WaterTextBoxControl_PreviewKeyDown(object sender, KeyEventArgs e)
+        private static void NumberTextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Only navigation, editing and digit keys pass; with Shift held the top-row digit and
             // period keys type symbols such as '!' and '>', so they are stopped then.
